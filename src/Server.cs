@@ -111,7 +111,7 @@ namespace EvteTo.Horizon.Client.Models
       public bool Connect(IParametricPreference parametricPreference = null)
       {
          logger.For().Info("Connecting to {server} by {parametricType}",
-             Uri, parametricPreference?.ParametricType ?? ParametricType.NONE);
+             Uri, parametricPreference?.ParametricType ?? ParametricType.None);
 
          entitlementActionScheduler?.Start();
 
@@ -619,7 +619,9 @@ namespace EvteTo.Horizon.Client.Models
 
          server.SessionCreated.Handler += (s) =>
          {
-
+            var session = sessionFactory.CreateSession(this, s, groupPolicies);
+            Sessions.Add(session);
+            session.Connect(preference);
          };
 
          server.SessionConnected.Handler += (s) =>

@@ -1,0 +1,15 @@
+using EvteTo.Horizon.Client.Contracts;
+using EvteTo.Horizon.Client.SDK;
+
+namespace EvteTo.Horizon.Client.Models.Authentications
+{
+    internal class OAuthCodeScreen : AuthenticationScreen
+    {
+        public OAuthCodeScreen(IServer server, IHorizonAuthentication authentication)
+            : base(server, authentication)
+        {
+        }
+
+        public override string Name => "OAuthCode";
+    }
+}

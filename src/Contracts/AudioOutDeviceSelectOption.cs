@@ -1,0 +1,9 @@
+namespace EvteTo.Horizon.Client.Contracts
+{
+    public enum AudioOutDeviceSelectOption
+    {
+        Default,
+        All,
+        Preferred
+    }
+}

@@ -1,0 +1,10 @@
+namespace EvteTo.Horizon.Client.Contracts
+{
+    public enum CertificateState
+    {
+        Unknown,
+        Valid,
+        SelfSigned,
+        Invalid
+    }
+}

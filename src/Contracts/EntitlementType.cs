@@ -1,0 +1,8 @@
+namespace EvteTo.Horizon.Client.Contracts
+{
+    public enum EntitlementType
+    {
+        Desktop,
+        Application
+    }
+}

@@ -1,0 +1,9 @@
+namespace EvteTo.Horizon.Client.Contracts
+{
+    public enum ExitCode
+    {
+        NotEntitled,
+        TunnelAccidentalDisconnect,
+        TunnelFailedToConnect
+    }
+}

@@ -1,0 +1,8 @@
+namespace EvteTo.Horizon.Client.Contracts
+{
+    public interface IAudioOutDeviceInfo
+    {
+        string Guid { get; }
+        string Description { get; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace EvteTo.Horizon.Client.Contracts
+{
+    public interface IEntitlementAction
+    {
+        string Entitlement { get; }
+
+        bool Execute(IServer server);
+    }
+}

@@ -1,0 +1,7 @@
+namespace EvteTo.Horizon.Client.Contracts
+{
+    public interface IHotKeyService
+    {
+        void RegisterDesktopHotKeys(ISession session);
+    }
+}

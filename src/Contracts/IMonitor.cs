@@ -1,0 +1,9 @@
+using System.Drawing;
+
+namespace EvteTo.Horizon.Client.Contracts
+{
+    public interface IMonitor
+    {
+        Rectangle Bounds { get; }
+    }
+}

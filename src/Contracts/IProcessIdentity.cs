@@ -1,0 +1,8 @@
+namespace EvteTo.Horizon.Client.Contracts
+{
+    public interface IProcessIdentity
+    {
+        void SetServerConnectionInfo(IServer server);
+        void Stop();
+    }
+}

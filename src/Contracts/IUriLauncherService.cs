@@ -1,0 +1,7 @@
+namespace EvteTo.Horizon.Client.Contracts
+{
+    public interface IUriLauncherService
+    {
+        void Launch(Uri uri, bool unescape = true);
+    }
+}

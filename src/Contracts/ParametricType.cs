@@ -1,0 +1,10 @@
+namespace EvteTo.Horizon.Client.Contracts
+{
+    public enum ParametricType
+    {
+        None,
+        SERVER_LAUNCH,
+        ControllerAPIParameters,
+        ShadowConnect
+    }
+}

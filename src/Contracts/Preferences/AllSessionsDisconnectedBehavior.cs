@@ -1,0 +1,9 @@
+namespace EvteTo.Horizon.Client.Contracts.Preferences
+{
+    public enum AllSessionsDisconnectedBehavior
+    {
+        LOGOUT,
+        TIMEOUT,
+        DISCONNECT
+    }
+}

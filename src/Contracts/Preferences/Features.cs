@@ -1,0 +1,11 @@
+namespace EvteTo.Horizon.Client.Contracts.Preferences
+{
+    public enum Features
+    {
+        TrueSSO,
+        FeatureAddins,
+        AutomaticallyConnectUSBOnStartup,
+        WinCodeDownload,
+        ComplianceCheck
+    }
+}

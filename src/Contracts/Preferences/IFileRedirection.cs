@@ -1,0 +1,7 @@
+namespace EvteTo.Horizon.Client.Contracts.Preferences
+{
+    public interface IFileRedirection
+    {
+        IEnumerable<IAppExtensionInfo> AppExtensionInfos { get; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace EvteTo.Horizon.Client.Contracts.Preferences
+{
+    public enum ProtocolCertMode
+    {
+        Disabled,
+        Enabled
+    }
+}

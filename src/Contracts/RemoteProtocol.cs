@@ -1,0 +1,10 @@
+namespace EvteTo.Horizon.Client.Contracts
+{
+    public enum RemoteProtocol
+    {
+        INVALID,
+        PCOIP,
+        RDP,
+        BLAST
+    }
+}

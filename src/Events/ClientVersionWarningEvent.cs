@@ -1,0 +1,8 @@
+using Prism.Events;
+
+namespace EvteTo.Horizon.Client.Events
+{
+    public class ClientVersionWarningEvent : PubSubEvent<ClientVersionWarningEventArgs>
+    {
+    }
+}

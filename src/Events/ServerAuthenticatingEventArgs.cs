@@ -1,0 +1,9 @@
+using EvteTo.Horizon.Client.Contracts;
+
+namespace EvteTo.Horizon.Client.Events
+{
+    public class ServerAuthenticatingEventArgs
+    {
+        public IServer Server { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+using Prism.Events;
+using EvteTo.Horizon.Client.Contracts;
+
+namespace EvteTo.Horizon.Client.Events
+{
+    public class ServerLoggingOutEvent : PubSubEvent<IServer>
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using EvteTo.Horizon.Client.Contracts;
+
+namespace EvteTo.Horizon.Client.Models.Contracts
+{
+    public interface IAuthenticationEndpointFactory
+    {
+        IAuthenticationEndpoint Create(IServer server);
+    }
+}

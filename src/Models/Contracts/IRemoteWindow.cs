@@ -1,0 +1,6 @@
+namespace EvteTo.Horizon.Client.Models.Contracts
+{
+    public interface IRemoteWindow
+    {
+    }
+}
