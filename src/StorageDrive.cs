@@ -21,6 +21,12 @@ public class StorageDrive : IStorageDrive, IDisposable
     /// </summary>
     private bool disposed;
 
+    /// <summary>
+    /// The wrappers attached to the SDK events for each subscriber, so that remove can detach them.
+    /// </summary>
+    private readonly Dictionary<EventHandler, Action<IHorizonStorageDrive>> connectedWrappers = [];
+    private readonly Dictionary<EventHandler, Action<IHorizonStorageDrive>> disconnectedWrappers = [];
+
     #endregion Fields
 
     #region Events
@@ -33,14 +39,14 @@ public class StorageDrive : IStorageDrive, IDisposable
         add
         {
             // Wraps the subscriber so it receives this StorageDrive as sender and null event args.
-            storageDrive.Connected.Handler += (storageDrive) => { value.Invoke(this, null); };
+            storageDrive.Connected.Handler += connectedWrappers[value] = (storageDrive) => { value.Invoke(this, null); };
         }
 
         remove
         {
-            // This lambda is a new delegate, not the one added above, so this removal does not
-            // match the earlier add.
-            storageDrive.Connected.Handler -= (storageDrive) => { value.Invoke(this, null); };
+            // Removes the wrapper that add attached for this subscriber.
+            connectedWrappers.Remove(value, out var wrapper);
+            storageDrive.Connected.Handler -= wrapper;
         }
     }
 
@@ -52,12 +58,13 @@ public class StorageDrive : IStorageDrive, IDisposable
         add
         {
             // Same wrapping as Connected: sender is this StorageDrive and args are null.
-            storageDrive.Disconnected.Handler += (storageDrive) => { value.Invoke(this, null); };
+            storageDrive.Disconnected.Handler += disconnectedWrappers[value] = (storageDrive) => { value.Invoke(this, null); };
         }
 
         remove
         {
-            storageDrive.Disconnected.Handler -= (storageDrive) => { value.Invoke(this, null); };
+            disconnectedWrappers.Remove(value, out var wrapper);
+            storageDrive.Disconnected.Handler -= wrapper;
         }
     }
 

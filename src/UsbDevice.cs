@@ -21,6 +21,12 @@ public class UsbDevice : IUsbDevice, IDisposable
     /// </summary>
     private bool disposed;
 
+    /// <summary>
+    /// The wrappers attached to the SDK events for each subscriber, so that remove can detach them.
+    /// </summary>
+    private readonly Dictionary<EventHandler, Action<IHorizonUsbDevice>> connectedWrappers = [];
+    private readonly Dictionary<EventHandler, Action<IHorizonUsbDevice>> disconnectedWrappers = [];
+
     #endregion Fields
 
     #region Events
@@ -33,14 +39,14 @@ public class UsbDevice : IUsbDevice, IDisposable
         add
         {
             // Wraps the subscriber so it receives this UsbDevice as sender and null event args.
-            usbDevice.Connected.Handler += (usb) => { value.Invoke(this, null); };
+            usbDevice.Connected.Handler += connectedWrappers[value] = (usb) => { value.Invoke(this, null); };
         }
 
         remove
         {
-            // This lambda is a new delegate, not the one added above, so this removal does not
-            // match the earlier add.
-            usbDevice.Connected.Handler -= (usb) => { value.Invoke(this, null); };
+            // Removes the wrapper that add attached for this subscriber.
+            connectedWrappers.Remove(value, out var wrapper);
+            usbDevice.Connected.Handler -= wrapper;
         }
     }
 
@@ -52,12 +58,13 @@ public class UsbDevice : IUsbDevice, IDisposable
         add
         {
             // Same wrapping as Connected: sender is this UsbDevice and args are null.
-            usbDevice.Disconnected.Handler += (usb) => { value.Invoke(this, null); };
+            usbDevice.Disconnected.Handler += disconnectedWrappers[value] = (usb) => { value.Invoke(this, null); };
         }
 
         remove
         {
-            usbDevice.Disconnected.Handler -= (usb) => { value.Invoke(this, null); };
+            disconnectedWrappers.Remove(value, out var wrapper);
+            usbDevice.Disconnected.Handler -= wrapper;
         }
     }
 

@@ -115,6 +115,8 @@ namespace EvteTo.Horizon.Client.Models.EntitlementActionSchedule
             desktopAutoLaunchHandler = new DesktopAutoLaunchHandler(logger, this.server, serverService);
             autoResumptionLaunchHandler = new AutoResumptionLaunchHandler(logger, this.server, serverService);
             autoPreLaunchHandler = new AutoPreLaunchHandler(logger, this.server, serverService);
+            // The replaced handler is disposed, or it would keep answering the done event.
+            this.getAuthStatusHandler?.Dispose();
             this.getAuthStatusHandler = new GetAuthStatusHandler(logger, this.server, this.eventAggregator);
 
             bool keepAlive = true;
