@@ -32,7 +32,7 @@ namespace EvteTo.Horizon.Client.Tests
             {
                 Environment.SetEnvironmentVariable("PATH", StubsBin + ":" + path);
             }
-            BrowserLog = Path.GetTempFileName();
+            File.WriteAllText(BrowserLog, string.Empty);
             Environment.SetEnvironmentVariable("XDG_OPEN_LOG", BrowserLog);
             Container = CompositionRoot.Build(Loop, Policies, Preference, parameters, loggerFactory ?? NullLoggerFactory.Instance);
         }
@@ -46,7 +46,7 @@ namespace EvteTo.Horizon.Client.Tests
         public StandInBroker BrokerData => StandIn.Data.Brokers["broker.example"];
 
         /// <summary>The file the stand-in browser records the URLs it opens in.</summary>
-        public string BrowserLog { get; }
+        public string BrowserLog { get; } = Path.Combine(Path.GetTempPath(), "evteto-tests-xdg-open.log");
 
         public string[] OpenedUrls() => File.ReadAllLines(BrowserLog);
 
