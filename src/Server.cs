@@ -327,7 +327,7 @@ namespace EvteTo.Horizon.Client.Models
 
             // A refresh-token screen is never shown. It is answered immediately with a stored or
             // passed token.
-            if (screen.Name == "OAuthRefreshToken")
+            if (screen?.Name == "OAuthRefreshToken")
             {
                // WS1 access always submits a null token and drops the saved one, so each WS1
                // launch must authenticate anew.
@@ -350,7 +350,7 @@ namespace EvteTo.Horizon.Client.Models
                      groupPolicies.DomainName ?? ParametricPreference?.DomainName ?? ServerPreference.LastDomain);
                }
             }
-            else
+            else if (screen != null)
             {
                serverService.AuthenticationRequired(screen);
             }

@@ -71,6 +71,30 @@ namespace EvteTo.Horizon.Client.Tests
             Assert.Equal(!privateMode, server.IsLoggedIn);
         }
 
+        /// <summary>
+        /// SAML and RSA 8.0 steps show no screen: a known SAML artifact signs its account in, an unknown one
+        /// fails the sign-in.
+        /// </summary>
+        [Theory]
+        [InlineData(HorizonAuthType.Saml, "art-gina-1", true, 0)]
+        [InlineData(HorizonAuthType.Saml, "art-unknown", false, 1)]
+        [InlineData(HorizonAuthType.RsaMsUserPassCode, null, false, 0)]
+        public void StepsWithoutAScreen(HorizonAuthType step, string artifact, bool loggedIn, int failures)
+        {
+            var client = new TestClient();
+            client.BrokerData.AuthSteps = [step];
+            client.BrokerData.Accounts.Add(new StandInAccount { User = "gina", Domain = "CORP", SamlArtifact = "art-gina-1" });
+            var screens = client.Capture<ServerAuthenticateEvent, IAuthenticationScreen>();
+            var failed = client.Capture<ServerAuthenticationFailedEvent, ServerAuthenticationFailedEventArgs>();
+
+            var server = client.Connect(parameters: new LaunchParameters { SAMLart = artifact == null ? null : Secure(artifact) });
+
+            Assert.Empty(screens);
+            Assert.Equal(failures, failed.Count);
+            Assert.Equal(loggedIn, server.IsLoggedIn && server.IsSamlAuthenticated);
+            Assert.Equal(loggedIn ? "gina" : null, Engine(server).SignedInUserName);
+        }
+
         /// <summary>Cancelling a first login disconnects the server.</summary>
         [Fact]
         public void CancelledFirstLoginDisconnects()

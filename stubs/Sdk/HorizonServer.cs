@@ -354,6 +354,7 @@ public class HorizonServer : IHorizonServer, IDisposable
 
         account = null;
         anonymousUser = null;
+        IsSamlAuthenticated = false;
         steps = AnonymousLoginEnabled && broker.UnauthenticatedAccess
             ? [HorizonAuthType.Anonymous]
             : [.. broker.AuthSteps];
@@ -469,6 +470,25 @@ public class HorizonServer : IHorizonServer, IDisposable
             return;
         }
 
+        // At a SAML step the broker takes the artifact the client handed it; without one the step
+        // waits for the external web logon.
+        if (step == HorizonAuthType.Saml && !string.IsNullOrEmpty(SamlArtifact))
+        {
+            var artifact = SamlArtifact;
+            SamlArtifact = null;
+            Submitting();
+            var who = broker.Accounts.FirstOrDefault(a => a.SamlArtifact == artifact);
+            if (who == null)
+            {
+                Fail("The SAML artifact is not valid.");
+                return;
+            }
+
+            IsSamlAuthenticated = true;
+            Pass(who);
+            return;
+        }
+
         var auth = new HorizonAuthentication
         {
             AuthType = step,
@@ -551,7 +571,6 @@ public class HorizonServer : IHorizonServer, IDisposable
 
         phase = Phase.LoggedIn;
         IsAnonymousAuthenticated = anonymousUser != null;
-        IsSamlAuthenticated = false;
         LastLoginAsCurrentUser = false;
         SignedInUserName = anonymousUser ?? account?.User;
         SignedInUser = account == null ? anonymousUser
