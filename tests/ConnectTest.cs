@@ -56,7 +56,7 @@ namespace EvteTo.Horizon.Client.Tests
 
         /// <summary>
         /// A certificate error waits for ProceedToConnection (declined: disconnected); an unknown host is
-        /// reported as a failed connection.
+        /// reported as a failed connection, and the same server connects once its host is up.
         /// </summary>
         [Fact]
         public void CertificateErrorWaitsForTheUserAndFailuresAreReported()
@@ -88,6 +88,15 @@ namespace EvteTo.Horizon.Client.Tests
             var unknown = client.Connect("https://unknown.example");
             Assert.Same(unknown, Assert.Single(failed).Server);
             Assert.Contains("unknown.example", failed[0].Error);
+
+            client.BrokerData.Certificate = HorizonCertificateState.Valid;
+            StandIn.Data.Brokers["unknown.example"] = client.BrokerData;
+            Assert.Same(unknown, client.Connect("https://unknown.example"));
+            screens.Last().Server.ContinueAuthentication();
+            client.Pump();
+            unknown.SubmitWindowsPassword("alice", TestClient.Secure("Secret1!"), "CORP");
+            client.Pump();
+            Assert.True(unknown.IsLoggedIn);
         }
     }
 }

@@ -574,6 +574,10 @@ namespace EvteTo.Horizon.Client.Models.Services
         public void ConnectionFailed(IServer server, string error)
         {
             logger.For().Error("Connection failed: " + error);
+            if (Current == server)
+            {
+                Current = null;
+            }
             eventAggregator.GetEvent<ServerConnetionFailedEvent>()
                 .Publish(new ConnectionFailedEventArgs { Server = server, Error = error });
         }
