@@ -610,6 +610,7 @@ namespace EvteTo.Horizon.Client.Models
             // Logout is where the disconnect flag is cleared. Session endings that arrive earlier
             // are not reported.
             isDisconnecting = false;
+            brokerSessionTimedOutWithForeverSessionExisting = false;
 
             startResumToken?.Dispose();
             cancelResumToken?.Dispose();

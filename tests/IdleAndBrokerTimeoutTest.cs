@@ -1,4 +1,5 @@
 using EvteTo.Horizon.Client.Contracts;
+using EvteTo.Horizon.Client.Contracts.Preferences;
 using EvteTo.Horizon.Client.Events;
 
 namespace EvteTo.Horizon.Client.Tests
@@ -103,12 +104,13 @@ namespace EvteTo.Horizon.Client.Tests
 
         /// <summary>
         /// Broker timeout with a forever desktop: the other sessions close, the notice comes at
-        /// once, and the client logs out when the desktop ends.
+        /// once, and the client logs out when the desktop ends; the next sign-in follows the TIMEOUT policy again.
         /// </summary>
         [Fact]
         public void BrokerTimeoutKeepsForeverSessions()
         {
             var client = new TestClient();
+            client.Policies.AllSessionsDisconnectedBehavior = AllSessionsDisconnectedBehavior.TIMEOUT;
             client.BrokerData.Entitlements[0].ForeverSession = true;
             var notices = client.Capture<BrokerTimeoutEvent, BrokerTimeoutEventArgs>();
             var server = client.SignIn();
@@ -125,6 +127,13 @@ namespace EvteTo.Horizon.Client.Tests
             server.Sessions.Single().Disconnect();
             client.Pump();
             Assert.False(server.IsLoggedIn);
+
+            client.SignIn();
+            server.RequestLaunch(server.LookupEntitlement("Engineering Desktop"), null);
+            client.Pump();
+            server.Sessions.Single().Disconnect();
+            client.Pump();
+            Assert.True(server.IsLoggedIn);
         }
     }
 }
