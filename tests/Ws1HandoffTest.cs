@@ -33,6 +33,22 @@ namespace EvteTo.Horizon.Client.Tests
             Assert.False(server.IsLoggedIn);
         }
 
+        /// <summary>Escaped delimiters in the entitlement name and the file paths stay escaped in the portal URL.</summary>
+        [Fact]
+        public void HandoffKeepsEscapedDelimiters()
+        {
+            var client = new TestClient();
+            client.ServerService.Resolve(new Uri(TestClient.Broker)).ServerPreference.WorkspaceOneHost = "portal.example";
+
+            client.Connect(parameters: new LaunchParameters { Entitlement = "C# Tools", SPID = "sp1", FilePaths = [@"D:\q1,q2.txt"] });
+
+            var url = new Uri(Opened(client));
+            Assert.EndsWith("/sp-init/C%23%20Tools", url.AbsolutePath);
+            var query = QueryHelpers.ParseQuery(url.Query);
+            Assert.Equal(["broker.example", "sp1"], new[] { "spURL", "spID" }.Select(k => (string)query[k]));
+            Assert.Equal([@"D:\q1,q2.txt"], ((string)query["filePath"]).Split(',').Select(Uri.UnescapeDataString));
+        }
+
         /// <summary>A TrueSSO unlock request opens the IDP's forced login with the unlock as its destination.</summary>
         [Fact]
         public void TrueSsoUnlockOpensTheIdp()

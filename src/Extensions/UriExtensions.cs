@@ -6,14 +6,14 @@ namespace EvteTo.Horizon.Client.Extensions
     {
         /// <summary>
         /// Opens the URI with the desktop's handler (normally the browser) through xdg-open.
-        /// The text is unescaped first unless <paramref name="unescape"/> is false, which callers
-        /// need when the URI nests escaped parts.
+        /// The text is unescaped first, all but the characters that would change its meaning, unless
+        /// <paramref name="unescape"/> is false, which callers need when the URI nests escaped parts.
         /// </summary>
         public static void Open(this Uri uri, bool unescape = true)
         {
             var text = uri.IsAbsoluteUri ? uri.AbsoluteUri : uri.OriginalString;
             var startInfo = new ProcessStartInfo("xdg-open") { UseShellExecute = false };
-            startInfo.ArgumentList.Add(unescape ? Uri.UnescapeDataString(text) : text);
+            startInfo.ArgumentList.Add(unescape ? uri.ToString() : text);
             Process.Start(startInfo)?.Dispose();
         }
 
