@@ -39,6 +39,8 @@ namespace EvteTo.Horizon.Client.Tests
             var headset = rtav.MicrophoneList[1];
             rtav.PreferredMicrophone = headset;
             Assert.Equal((headset.Id, HorizonRtavMicrophoneOption.Specific), (engine.RtavPreferredMicrophone.Id, engine.RtavMicrophoneOption));
+            rtav.PreferredMicrophone = rtav.DefaultMicrophoneDevice;
+            Assert.Same(rtav.DefaultMicrophoneDevice, rtav.PreferredMicrophone);
             rtav.PreferredMicrophone = null;
             Assert.Null(engine.RtavPreferredMicrophone);
             Assert.Same(rtav.AllMicrophoneDevice, rtav.PreferredMicrophone);

@@ -201,8 +201,9 @@ public class HorizonClient
 
     public IHorizonRtavDeviceInfo RtavPreferredMicrophone { get; set; }
 
+    /// <summary>An engine device needs an id: none gives no device.</summary>
     public IHorizonRtavDeviceInfo CreateHorizonRtavDeviceInfo(string id, string name) =>
-        new HorizonRtavDeviceInfo { Id = id, Name = name };
+        id == null ? null : new HorizonRtavDeviceInfo { Id = id, Name = name };
 
     public HorizonRtavMicrophoneOption RtavMicrophoneOption { get; set; }
 }
