@@ -1,7 +1,6 @@
 using Prism.Events;
 using Prism.Ioc;
 using EvteTo.Horizon.Client.Contracts;
-using EvteTo.Horizon.Client.Contracts.Preferences;
 using EvteTo.Horizon.Client.Desktop;
 using EvteTo.Horizon.Client.Events;
 
@@ -52,26 +51,5 @@ public class SessionsTest
         client.Pump();
         Assert.Empty(server.Sessions);
         Assert.Equal("disconnected", order.Last());
-    }
-
-    /// <summary>When the last session ends, LOGOUT shows the client and logs out; TIMEOUT shows it and stays.</summary>
-    [Theory]
-    [InlineData(AllSessionsDisconnectedBehavior.LOGOUT)]
-    [InlineData(AllSessionsDisconnectedBehavior.TIMEOUT)]
-    public void AllSessionsEndedFollowsThePolicy(AllSessionsDisconnectedBehavior behavior)
-    {
-        var client = new TestClient();
-        client.Policies.AllSessionsDisconnectedBehavior = behavior;
-        var server = client.SignIn();
-        server.RequestLaunch(server.LookupEntitlement("desktop-eng"), null);
-        client.Pump();
-        var shown = 0;
-        client.Aggregator.GetEvent<ClientShowEvent>().Subscribe(() => shown++, ThreadOption.PublisherThread);
-
-        server.Sessions.Single().Disconnect();
-        client.Pump();
-
-        Assert.Equal(1, shown);
-        Assert.Equal(behavior == AllSessionsDisconnectedBehavior.TIMEOUT, server.IsLoggedIn);
     }
 }

@@ -4,8 +4,7 @@ namespace Prism.Events
     public enum ThreadOption
     {
         PublisherThread,
-        UIThread,
-        BackgroundThread
+        UIThread
     }
 
     public interface IEventAggregator
@@ -70,9 +69,6 @@ namespace Prism.Events
                 {
                     case ThreadOption.UIThread when SynchronizationContext != null:
                         SynchronizationContext.Post(_ => subscription.Invoke(payload), null);
-                        break;
-                    case ThreadOption.BackgroundThread:
-                        Task.Run(() => subscription.Invoke(payload));
                         break;
                     default:
                         subscription.Invoke(payload);

@@ -23,31 +23,23 @@ namespace Prism.Ioc
 
     public class UnityContainerExtension : IContainerExtension
     {
-        public UnityContainerExtension() : this(new UnityContainer())
-        {
-        }
+        private readonly IUnityContainer container = new UnityContainer();
 
-        public UnityContainerExtension(IUnityContainer container)
+        public UnityContainerExtension()
         {
-            Instance = container;
             container.RegisterInstance<IContainerExtension>(this);
         }
 
-        /// <summary>
-        /// The Unity container itself; IUnityContainer resolves to it.
-        /// </summary>
-        public IUnityContainer Instance { get; }
-
-        public void Register<TFrom, TTo>() where TTo : TFrom => Instance.RegisterType<TFrom, TTo>();
+        public void Register<TFrom, TTo>() where TTo : TFrom => container.RegisterType<TFrom, TTo>();
 
         public void RegisterSingleton<TFrom, TTo>() where TTo : TFrom =>
-            Instance.RegisterType<TFrom, TTo>(new ContainerControlledLifetimeManager());
+            container.RegisterType<TFrom, TTo>(new ContainerControlledLifetimeManager());
 
-        public void RegisterInstance<T>(T instance) => Instance.RegisterInstance(instance);
+        public void RegisterInstance<T>(T instance) => container.RegisterInstance(instance);
 
-        public T Resolve<T>() => Instance.Resolve<T>();
+        public T Resolve<T>() => container.Resolve<T>();
 
         public T Resolve<T>(params (Type Type, object Instance)[] parameters) =>
-            Instance.Resolve<T>(parameters.Select(p => (ResolverOverride)new DependencyOverride(p.Type, p.Instance)).ToArray());
+            container.Resolve<T>(parameters.Select(p => (ResolverOverride)new DependencyOverride(p.Type, p.Instance)).ToArray());
     }
 }
