@@ -1690,7 +1690,7 @@ namespace EvteTo.Horizon.Client.Models
          else
          {
             // Cancel Entitlement Actions that are related to launching
-            entitlementActionScheduler.CancelAll(true);
+            entitlementActionScheduler?.CancelAll(true);
             logger.For().Debug("The entitlement actions are also canceled because of the re-auth is canceled.");
             if (resumptionMonitor != null)
             {

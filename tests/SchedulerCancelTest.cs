@@ -45,4 +45,26 @@ public class SchedulerCancelTest
         Assert.False(engine.IsLocked);
         Assert.Equal(!reauthenticationCancelled, server.HasDesktopSession);
     }
+
+    /// <summary>With the scheduler disposed, a cancelled re-authentication still cancels and leaves the server locked.</summary>
+    [Fact]
+    public void CancelledReauthenticationWithoutScheduler()
+    {
+        var client = new TestClient();
+        var server = client.SignIn();
+        var engine = TestClient.Engine(server);
+        server.EnforcedLaunchEnabled = false;
+        engine.IdleTimeout.Raise(engine);
+        client.Pump();
+        var screens = client.Capture<ServerAuthenticateEvent, IAuthenticationScreen>();
+        var canceled = client.Capture<ServerReAuthCanceledEvent, IServer>();
+        server.GetStuffBack();
+        client.Pump();
+
+        server.CancelLogin(Assert.Single(screens).IsReAuthentication);
+        client.Pump();
+
+        Assert.Same(server, Assert.Single(canceled));
+        Assert.True(engine.IsLocked);
+    }
 }

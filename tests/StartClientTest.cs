@@ -40,7 +40,7 @@ namespace EvteTo.Horizon.Client.Tests
         }
 
         /// <summary>Records every log line as "category level message".</summary>
-        private sealed class Logs : ILoggerFactory, ILogger
+        internal sealed class Logs : ILoggerFactory, ILogger
         {
             private string category;
 

@@ -49,16 +49,20 @@ namespace EvteTo.Horizon.Client.Tests
             Assert.Equal([@"D:\q1,q2.txt"], ((string)query["filePath"]).Split(',').Select(Uri.UnescapeDataString));
         }
 
-        /// <summary>A TrueSSO unlock request opens the IDP's forced login with the unlock as its destination.</summary>
+        /// <summary>
+        /// A TrueSSO unlock request opens the IDP's forced login with the unlock as its destination;
+        /// the ticket is not logged.
+        /// </summary>
         [Fact]
         public void TrueSsoUnlockOpensTheIdp()
         {
-            var client = new TestClient();
+            var logs = new StartClientTest.Logs();
+            var client = new TestClient(loggerFactory: logs);
             var server = client.SignIn(parameters: new LaunchParameters { IDPUrl = "https://idp.example", SPID = "sp1" });
             var engine = TestClient.Engine(server);
             Assert.True(engine.TrueSSOUnlockEnabled);
 
-            engine.SessionTrueSSOUnlock.Raise(new HorizonSessionTrueSSOUnlock { name = "Engineering Desktop", session = "s-1", token = TestClient.Secure("t1") });
+            engine.SessionTrueSSOUnlock.Raise(new HorizonSessionTrueSSOUnlock { name = "Engineering Desktop", session = "s-1", token = TestClient.Secure("ticket-t1") });
             client.Pump();
 
             var url = new Uri(Opened(client));
@@ -68,7 +72,8 @@ namespace EvteTo.Horizon.Client.Tests
             var dest = new Uri(query["dest"]);
             Assert.Equal("https://idp.example/SAAS/API/1.0/GET/apps/launch/sp-init/Engineering%20Desktop", dest.GetLeftPart(UriPartial.Path));
             var unlock = QueryHelpers.ParseQuery(dest.Query);
-            Assert.Equal(["sp1", "unlock", "s-1", "t1"], new[] { "spID", "action", "sessionGUID", "ticket" }.Select(k => (string)unlock[k]));
+            Assert.Equal(["sp1", "unlock", "s-1", "ticket-t1"], new[] { "spID", "action", "sessionGUID", "ticket" }.Select(k => (string)unlock[k]));
+            Assert.DoesNotContain(logs.Lines, l => l.Contains("ticket-t1"));
         }
     }
 }

@@ -945,7 +945,7 @@ namespace EvteTo.Horizon.Client.Models.Services
                         { "dest", unlockUri.Uri.ToString() }
                     })
                 };
-                logger.For().Info("Handing off to {WorkspaceOne} to unlock {Session}", uriBuilder.Uri, session);
+                logger.For().Info("Handing off to {WorkspaceOne} to unlock {Session}", server.ParametricPreference.IDPUrl, session);
                 uriBuilder.Uri.Open(false);
                 return true;
             }
