@@ -22,10 +22,10 @@ public class StorageDrive : IStorageDrive, IDisposable
     private bool disposed;
 
     /// <summary>
-    /// The wrappers attached to the SDK events for each subscriber, so that remove can detach them.
+    /// The wrappers attached to the SDK events, one for each add, so that remove can detach them.
     /// </summary>
-    private readonly Dictionary<EventHandler, Action<IHorizonStorageDrive>> connectedWrappers = [];
-    private readonly Dictionary<EventHandler, Action<IHorizonStorageDrive>> disconnectedWrappers = [];
+    private readonly List<(EventHandler Handler, Action<IHorizonStorageDrive> Wrapper)> connectedWrappers = [];
+    private readonly List<(EventHandler Handler, Action<IHorizonStorageDrive> Wrapper)> disconnectedWrappers = [];
 
     #endregion Fields
 
@@ -39,14 +39,17 @@ public class StorageDrive : IStorageDrive, IDisposable
         add
         {
             // Wraps the subscriber so it receives this StorageDrive as sender and null event args.
-            storageDrive.Connected.Handler += connectedWrappers[value] = (storageDrive) => { value.Invoke(this, null); };
+            Action<IHorizonStorageDrive> wrapper = (storageDrive) => { value.Invoke(this, null); };
+            connectedWrappers.Add((value, wrapper));
+            storageDrive.Connected.Handler += wrapper;
         }
 
         remove
         {
-            // Removes the wrapper that add attached for this subscriber.
-            connectedWrappers.Remove(value, out var wrapper);
-            storageDrive.Connected.Handler -= wrapper;
+            // Removes the last wrapper that add attached for this subscriber.
+            var added = connectedWrappers.FindLast(w => w.Handler == value);
+            connectedWrappers.Remove(added);
+            storageDrive.Connected.Handler -= added.Wrapper;
         }
     }
 
@@ -58,13 +61,16 @@ public class StorageDrive : IStorageDrive, IDisposable
         add
         {
             // Same wrapping as Connected: sender is this StorageDrive and args are null.
-            storageDrive.Disconnected.Handler += disconnectedWrappers[value] = (storageDrive) => { value.Invoke(this, null); };
+            Action<IHorizonStorageDrive> wrapper = (storageDrive) => { value.Invoke(this, null); };
+            disconnectedWrappers.Add((value, wrapper));
+            storageDrive.Disconnected.Handler += wrapper;
         }
 
         remove
         {
-            disconnectedWrappers.Remove(value, out var wrapper);
-            storageDrive.Disconnected.Handler -= wrapper;
+            var added = disconnectedWrappers.FindLast(w => w.Handler == value);
+            disconnectedWrappers.Remove(added);
+            storageDrive.Disconnected.Handler -= added.Wrapper;
         }
     }
 

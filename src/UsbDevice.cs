@@ -22,10 +22,10 @@ public class UsbDevice : IUsbDevice, IDisposable
     private bool disposed;
 
     /// <summary>
-    /// The wrappers attached to the SDK events for each subscriber, so that remove can detach them.
+    /// The wrappers attached to the SDK events, one for each add, so that remove can detach them.
     /// </summary>
-    private readonly Dictionary<EventHandler, Action<IHorizonUsbDevice>> connectedWrappers = [];
-    private readonly Dictionary<EventHandler, Action<IHorizonUsbDevice>> disconnectedWrappers = [];
+    private readonly List<(EventHandler Handler, Action<IHorizonUsbDevice> Wrapper)> connectedWrappers = [];
+    private readonly List<(EventHandler Handler, Action<IHorizonUsbDevice> Wrapper)> disconnectedWrappers = [];
 
     #endregion Fields
 
@@ -39,14 +39,17 @@ public class UsbDevice : IUsbDevice, IDisposable
         add
         {
             // Wraps the subscriber so it receives this UsbDevice as sender and null event args.
-            usbDevice.Connected.Handler += connectedWrappers[value] = (usb) => { value.Invoke(this, null); };
+            Action<IHorizonUsbDevice> wrapper = (usb) => { value.Invoke(this, null); };
+            connectedWrappers.Add((value, wrapper));
+            usbDevice.Connected.Handler += wrapper;
         }
 
         remove
         {
-            // Removes the wrapper that add attached for this subscriber.
-            connectedWrappers.Remove(value, out var wrapper);
-            usbDevice.Connected.Handler -= wrapper;
+            // Removes the last wrapper that add attached for this subscriber.
+            var added = connectedWrappers.FindLast(w => w.Handler == value);
+            connectedWrappers.Remove(added);
+            usbDevice.Connected.Handler -= added.Wrapper;
         }
     }
 
@@ -58,13 +61,16 @@ public class UsbDevice : IUsbDevice, IDisposable
         add
         {
             // Same wrapping as Connected: sender is this UsbDevice and args are null.
-            usbDevice.Disconnected.Handler += disconnectedWrappers[value] = (usb) => { value.Invoke(this, null); };
+            Action<IHorizonUsbDevice> wrapper = (usb) => { value.Invoke(this, null); };
+            disconnectedWrappers.Add((value, wrapper));
+            usbDevice.Disconnected.Handler += wrapper;
         }
 
         remove
         {
-            disconnectedWrappers.Remove(value, out var wrapper);
-            usbDevice.Disconnected.Handler -= wrapper;
+            var added = disconnectedWrappers.FindLast(w => w.Handler == value);
+            disconnectedWrappers.Remove(added);
+            usbDevice.Disconnected.Handler -= added.Wrapper;
         }
     }
 

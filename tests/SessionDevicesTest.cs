@@ -55,7 +55,10 @@ public class SessionDevicesTest
         Assert.Null(sent.FolderRedirection);
     }
 
-    /// <summary>A handler removed from a device's event is no longer called.</summary>
+    /// <summary>
+    /// A handler removed from a device's event is no longer called, also when it was added twice
+    /// and removed twice.
+    /// </summary>
     [Fact]
     public void RemovedDeviceHandlersAreNotCalled()
     {
@@ -68,9 +71,20 @@ public class SessionDevicesTest
         usb.Connected -= handler;
         drive.Connected += handler;
         drive.Connected -= handler;
+        usb.Disconnected += handler;
+        usb.Disconnected += handler;
+        usb.Disconnected -= handler;
+        usb.Disconnected -= handler;
+        drive.Disconnected += handler;
+        drive.Disconnected += handler;
+        drive.Disconnected -= handler;
+        drive.Disconnected -= handler;
 
         usb.Connect();
         drive.Connect();
+        client.Pump();
+        usb.Disconnect();
+        drive.Disconnect();
         client.Pump();
 
         Assert.Equal(0, calls);
