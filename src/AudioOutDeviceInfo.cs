@@ -26,8 +26,7 @@ namespace EvteTo.Horizon.Client.Models
         public string Description { get; }
         public override bool Equals(object obj)
         {
-            IAudioOutDeviceInfo target = obj as IAudioOutDeviceInfo;
-            if (target == null)
+            if (obj is not IAudioOutDeviceInfo target)
             {
                 return false;
             }

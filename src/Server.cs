@@ -30,7 +30,7 @@ namespace EvteTo.Horizon.Client.Models
       private readonly IEntitlementFactory entitlementFactory;
       private readonly IEventAggregator eventAggregator;
       private readonly IInstallationFileInfoFactory installationFileInfoFactory;
-      private readonly EvteTo.Horizon.Client.Contracts.Preferences.IGroupPolicies groupPolicies;
+      private readonly IGroupPolicies groupPolicies;
       private readonly ILogger logger;
       private readonly IMonitorService monitorService;
       private readonly IPreference preference;
@@ -64,7 +64,7 @@ namespace EvteTo.Horizon.Client.Models
       private bool isDisconnecting = false;
 
 
-      public Server(Uri uri, ILogger logger, EvteTo.Horizon.Client.Contracts.Preferences.IGroupPolicies groupPolicies,
+      public Server(Uri uri, ILogger logger, IGroupPolicies groupPolicies,
          IPreference preference, IServerService serverService, IMonitorService monitorService,
          IAuthenticationScreenFactory authenticationScreenFactory, ISessionFactory sessionFactory,
          IEntitlementFactory entitlementFactory, IEventAggregator eventAggregator,
@@ -1357,7 +1357,7 @@ namespace EvteTo.Horizon.Client.Models
       }
 
       private DesktopSize CalcDesktopDisplaySize(int monitorIndex, DesktopLayout desktopLayout,
-         EvteTo.Horizon.Client.Contracts.DesktopSize desktopSize, IList<int> selectedMonitors)
+         DesktopSize desktopSize, IList<int> selectedMonitors)
       {
          // Unknown layouts, multimonitor included, span the selected monitors.
          return desktopLayout switch

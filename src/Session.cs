@@ -206,8 +206,8 @@ public class Session : ISession, IDisposable
 
     /// <inheritdoc/>
     public List<IRunningApplication> RunningApplications => session.RunningApplications
-        .Select((app) => { return new RunningApplication(app) as IRunningApplication; })
-        .ToList();
+        .Select(app => new RunningApplication(app))
+        .ToList<IRunningApplication>();
 
     /// <inheritdoc/>
     public bool ClientEnableMMR

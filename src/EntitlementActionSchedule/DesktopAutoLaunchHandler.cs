@@ -43,8 +43,7 @@ namespace EvteTo.Horizon.Client.Models.EntitlementActionSchedule
             {
                 logger.For().Debug("Auto connect to desktop requested " + entitlement.Name + "!");
 
-                this.launchRequest = new EntitlementLaunchRequest(serverService);
-                ((EntitlementLaunchRequest)this.launchRequest).Entitlement = entitlement.Name;
+                this.launchRequest = new EntitlementLaunchRequest(serverService) { Entitlement = entitlement.Name };
             }
         }
 
@@ -61,7 +60,7 @@ namespace EvteTo.Horizon.Client.Models.EntitlementActionSchedule
                 this.IsDone = true;
                 return false;
             }
-            logger.LogDebug("DesktopAutoLaunchHandler Handle launch for " + ((EntitlementLaunchRequest)this.launchRequest).Entitlement + "!");
+            logger.LogDebug("DesktopAutoLaunchHandler Handle launch for " + this.launchRequest.Entitlement + "!");
 
             this.launchRequest.Execute(server);
             // The request is dropped after one run so a later Process call cannot launch the same

@@ -356,9 +356,8 @@ namespace EvteTo.Horizon.Client.Models.EntitlementActionSchedule
         /// </summary>
         public void RequestAction(IEntitlementAction action)
         {
-            if (action is EntitlementLaunchRequest)
+            if (action is EntitlementLaunchRequest launchRequest)
             {
-                var launchRequest = action as EntitlementLaunchRequest;
                 // Requests carrying URI parameters or marked high priority go to the parametric
                 // handler, which the chain tries ahead of user launches.
                 if ((launchRequest.ParametricPreference != null) || launchRequest.HighPriority)

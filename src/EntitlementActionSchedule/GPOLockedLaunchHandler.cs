@@ -39,8 +39,7 @@ namespace EvteTo.Horizon.Client.Models.EntitlementActionSchedule
                 serverService.IsBackgroundEnforced = true;
                 serverService.IsBackground = true;
                 logger.LogDebug("GPOLockedLaunchHandler Request launch for " + groupPolicies.DesktopName + "!");
-                this.launchRequest = new EntitlementLaunchRequest(this.serverService);
-                ((EntitlementLaunchRequest)this.launchRequest).Entitlement = groupPolicies.DesktopName;
+                this.launchRequest = new EntitlementLaunchRequest(this.serverService) { Entitlement = groupPolicies.DesktopName };
             }
         }
 
@@ -57,8 +56,8 @@ namespace EvteTo.Horizon.Client.Models.EntitlementActionSchedule
                 return false;
             }
 
-            logger.LogDebug("GPOLockedLaunchHandler Handle launch for " + ((EntitlementLaunchRequest)this.launchRequest).Entitlement + "!");
-            ((EntitlementLaunchRequest)this.launchRequest).Execute(server);
+            logger.LogDebug("GPOLockedLaunchHandler Handle launch for " + this.launchRequest.Entitlement + "!");
+            this.launchRequest.Execute(server);
             // Dropping the request after one run keeps repeated Process calls from launching the
             // same desktop again.
             this.launchRequest = null;

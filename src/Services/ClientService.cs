@@ -69,65 +69,65 @@ public class ClientService : IClientService
     {
         if (groupPolicies.EnableDamageOverlays != null)
         {
-            sdkClient.EnableDamageOverlays = (bool)groupPolicies.EnableDamageOverlays!;
+            sdkClient.EnableDamageOverlays = (bool)groupPolicies.EnableDamageOverlays;
         }
 
         if (groupPolicies.EnableMoveDrivenHostDrag != null)
         {
-            sdkClient.EnableMoveDrivenHostDrag = (bool)groupPolicies.EnableMoveDrivenHostDrag!;
+            sdkClient.EnableMoveDrivenHostDrag = (bool)groupPolicies.EnableMoveDrivenHostDrag;
         }
 
         if (groupPolicies.EnableTitlebarHostDrag != null)
         {
-            sdkClient.EnableTitlebarHostDrag = (bool)groupPolicies.EnableTitlebarHostDrag!;
+            sdkClient.EnableTitlebarHostDrag = (bool)groupPolicies.EnableTitlebarHostDrag;
         }
 
         if (groupPolicies.EnableOptimizedWindowResize != null)
         {
-            sdkClient.EnableOptimizedWindowResize = (bool)groupPolicies.EnableOptimizedWindowResize!;
+            sdkClient.EnableOptimizedWindowResize = (bool)groupPolicies.EnableOptimizedWindowResize;
         }
 
         if (groupPolicies.EnableNotificationAreaRedirection != null)
         {
             sdkClient.EnableNotificationAreaRedirection =
-                (bool)groupPolicies.EnableNotificationAreaRedirection!;
+                (bool)groupPolicies.EnableNotificationAreaRedirection;
         }
 
         if (groupPolicies.EnableAeroPeek != null)
         {
-            sdkClient.EnableAeroPeek = (bool)groupPolicies.EnableAeroPeek!;
+            sdkClient.EnableAeroPeek = (bool)groupPolicies.EnableAeroPeek;
         }
 
         if (groupPolicies.ForceFloatingLanguageBarOff != null)
         {
-            sdkClient.ForceFloatingLanguageBarOff = (bool)groupPolicies.ForceFloatingLanguageBarOff!;
+            sdkClient.ForceFloatingLanguageBarOff = (bool)groupPolicies.ForceFloatingLanguageBarOff;
         }
 
         if (groupPolicies.GHIMessagesOverMKSControl != null)
         {
-            sdkClient.GHIMessagesOverMKSControl = (bool)groupPolicies.GHIMessagesOverMKSControl!;
+            sdkClient.GHIMessagesOverMKSControl = (bool)groupPolicies.GHIMessagesOverMKSControl;
         }
 
         if (groupPolicies.AlwaysRespectTopMostWindowStyle != null)
         {
-            sdkClient.AlwaysRespectTopMostWindowStyle = (bool)groupPolicies.AlwaysRespectTopMostWindowStyle!;
+            sdkClient.AlwaysRespectTopMostWindowStyle = (bool)groupPolicies.AlwaysRespectTopMostWindowStyle;
         }
 
         if (groupPolicies.RefreshDesktopIcons != null)
         {
-            sdkClient.RefreshDesktopIcons = (bool)groupPolicies.RefreshDesktopIcons!;
+            sdkClient.RefreshDesktopIcons = (bool)groupPolicies.RefreshDesktopIcons;
         }
 
         if (groupPolicies.AllowConvertNormalWindowToMenu != null)
         {
             sdkClient.AllowConvertNormalWindowToMenu =
-                (bool)groupPolicies.AllowConvertNormalWindowToMenu!;
+                (bool)groupPolicies.AllowConvertNormalWindowToMenu;
         }
 
         if (groupPolicies.EnableHighQualityTaskbarIcons != null)
         {
             sdkClient.EnableHighQualityTaskbarIcons =
-                (bool)groupPolicies.EnableHighQualityTaskbarIcons!;
+                (bool)groupPolicies.EnableHighQualityTaskbarIcons;
         }
     }
 
@@ -249,7 +249,7 @@ public class ClientService : IClientService
     public void SetupLogger()
     {
         var logLevel = groupPolicies.VerbeAll ? HorizonLogLevel.Debug : groupPolicies.LogLevel.ToSdkLogLevel();
-        var rotationSize = groupPolicies.MaxDebugLogs > 0 ? (int)groupPolicies.MaxDebugLogs! : 0;
+        var rotationSize = groupPolicies.MaxDebugLogs > 0 ? (int)groupPolicies.MaxDebugLogs : 0;
         HorizonLogger.Current().Init(
             logLevel,
             rotationSize,
@@ -284,17 +284,17 @@ public class ClientService : IClientService
 
         if (groupPolicies.EnableFIPSMode != null)
         {
-            sdkClient.EnableFIPSMode = (bool)groupPolicies.EnableFIPSMode!;
+            sdkClient.EnableFIPSMode = (bool)groupPolicies.EnableFIPSMode;
         }
 
         if (groupPolicies.GlobalMaxDumpCount != null)
         {
-            sdkClient.GlobalMaxDumpCount = (int)groupPolicies.GlobalMaxDumpCount!;
+            sdkClient.GlobalMaxDumpCount = (int)groupPolicies.GlobalMaxDumpCount;
         }
 
         if (groupPolicies.GlobalDumpType != null)
         {
-            sdkClient.GlobalDumpType = (string)groupPolicies.GlobalDumpType!;
+            sdkClient.GlobalDumpType = groupPolicies.GlobalDumpType;
         }
 
         sdkClient.BENITServerConnectionMode = groupPolicies.BENITServerConnectionMode;
@@ -318,7 +318,7 @@ public class ClientService : IClientService
 
         // Unlike its neighbours this is cast without a null check, so it relies on the policy
         // always having a value.
-        sdkClient.CanDisableAVBuffering = (bool)groupPolicies.CanDisableAVBuffering!;
+        sdkClient.CanDisableAVBuffering = (bool)groupPolicies.CanDisableAVBuffering;
 
         sdkClient.UsbVirtualChannelEnabled = groupPolicies.UsbVirtualChannelEnabled != false;
 
@@ -357,7 +357,7 @@ public class ClientService : IClientService
         sdkClient.VirtualChannelDLLs = groupPolicies.VirtualChannelDLLs;
         if (groupPolicies.NoTSCAddins != null)
         {
-            sdkClient.NoTSCAddins = (bool)groupPolicies.NoTSCAddins!;
+            sdkClient.NoTSCAddins = (bool)groupPolicies.NoTSCAddins;
         }
 
         // Must be assigned before Initialize runs; a later change does not reach the engine.
@@ -369,7 +369,7 @@ public class ClientService : IClientService
 
         if (groupPolicies.AllowResolutionDpiSync != null)
         {
-            sdkClient.AllowSyncResolutionDpiToServer = (bool)groupPolicies.AllowResolutionDpiSync!;
+            sdkClient.AllowSyncResolutionDpiToServer = (bool)groupPolicies.AllowResolutionDpiSync;
         }
 
         sdkClient.ForceUnityPaused = groupPolicies.ForceUnityPaused == true;
@@ -379,7 +379,7 @@ public class ClientService : IClientService
 
         if (groupPolicies.RunCodeAsSystem != null)
         {
-            sdkClient.RunCodeAsSystem = (bool)groupPolicies.RunCodeAsSystem!;
+            sdkClient.RunCodeAsSystem = (bool)groupPolicies.RunCodeAsSystem;
         }
 
         return true;
@@ -404,7 +404,7 @@ public class ClientService : IClientService
             // The help link uses only the major version, for example "8.12.0" becomes "8"; a
             // version without a dot is used as is.
             var version = MarketVersion.Contains('.') ? MarketVersion[..MarketVersion.IndexOf('.')] : MarketVersion;
-            return "https://docs.example/" + localizer["LanguageNameInHelpLink"] + "/Desktop-Client-for-Windows/" + version.ToString() + "/client-windows-installation/GUID-A79B41B5-0C3E-43C1-98B0-55D1CCA6712F.html";
+            return "https://docs.example/" + localizer["LanguageNameInHelpLink"] + "/Desktop-Client-for-Windows/" + version + "/client-windows-installation/GUID-A79B41B5-0C3E-43C1-98B0-55D1CCA6712F.html";
         }
     }
 

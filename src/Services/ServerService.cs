@@ -117,7 +117,7 @@ namespace EvteTo.Horizon.Client.Models.Services
                     var fingerprints = defaultServer.Split(new string[] { ";" }, StringSplitOptions.RemoveEmptyEntries);
                     // Entries are reversed before saving, so the first server listed in the policy
                     // is the last one saved.
-                    System.Array.Reverse(fingerprints);
+                    Array.Reverse(fingerprints);
                     foreach (var fingerprint in fingerprints)
                     {
                         var uri = fingerprint.Trim().BuildHttpsUri();
