@@ -48,8 +48,7 @@ namespace EvteTo.Horizon.Client.Models
             set
             {
                 shouldAutoOpenApps = value;
-                // The log text says hasOpenedApps but the value written is shouldAutoOpenApps.
-                logger.For().Debug($"Application resumption monitor sets hasOpenedApps to {shouldAutoOpenApps}");
+                logger.For().Debug($"Application resumption monitor sets shouldAutoOpenApps to {shouldAutoOpenApps}");
             }
         }
 

@@ -258,12 +258,12 @@ namespace EvteTo.Horizon.Client.Models
 
       private void AddEventHandlers(IHorizonServer server)
       {
-         server.Connecting.Handler += (SDK.IHorizonServer nouse) =>
+         server.Connecting.Handler += (s) =>
          {
             serverService.Connecting(this);
          };
 
-         server.Connected.Handler += (SDK.IHorizonServer nouse) =>
+         server.Connected.Handler += (s) =>
          {
             // On connect, the broker GUID, the WS1 host and the effective secondary URL are
             // persisted before services are told.
@@ -289,7 +289,7 @@ namespace EvteTo.Horizon.Client.Models
             serverService.ConnectionFailed(this, error);
          };
 
-         server.Handoff.Handler += (SDK.IHorizonServer nouse) =>
+         server.Handoff.Handler += (s) =>
          {
             // The SDK's current WS1 hostname is stored before the handoff, so the next Connect
             // starts with it.
@@ -805,7 +805,7 @@ namespace EvteTo.Horizon.Client.Models
             });
          };
 
-         server.TunnelNetworkInterrupted.Handler += OnTunnelNetwworkInterrupted;
+         server.TunnelNetworkInterrupted.Handler += OnTunnelNetworkInterrupted;
          server.TunnelSocketError.Handler += OnTunnelSocketError;
          server.TunnelDisconnected.Handler += OnTunnelDisconnectAndLogOff;
          server.TunnelReconnectDisallowed.Handler += OnTunnelDisconnectAndLogOff;
@@ -822,7 +822,7 @@ namespace EvteTo.Horizon.Client.Models
          if (server != null)
          {
             logger.For().Debug("Remove the registered event handlers for the server {uri}", Uri);
-            server.TunnelNetworkInterrupted.Handler -= OnTunnelNetwworkInterrupted;
+            server.TunnelNetworkInterrupted.Handler -= OnTunnelNetworkInterrupted;
             server.TunnelSocketError.Handler -= OnTunnelSocketError;
             server.TunnelDisconnected.Handler -= OnTunnelDisconnectAndLogOff;
             server.TunnelReconnectDisallowed.Handler -= OnTunnelDisconnectAndLogOff;
@@ -1768,9 +1768,9 @@ namespace EvteTo.Horizon.Client.Models
          return infos;
       }
 
-      private void OnTunnelNetwworkInterrupted(string error)
+      private void OnTunnelNetworkInterrupted(string error)
       {
-         serverService.TunnelNetwworkInterrupted(this, error);
+         serverService.TunnelNetworkInterrupted(this, error);
       }
 
       private void OnTunnelSocketError(string error)

@@ -418,16 +418,16 @@ public class Session : ISession, IDisposable
     {
         // Matches the entitlement by display name, so the first entitlement with the same name
         // wins.
-        IEntitlement called = Server.GetEntitlements()
+        IEntitlement entitlement = Server.GetEntitlements()
                     .FirstOrDefault(e => e.Name == Name);
 
-        if (called == null)
+        if (entitlement == null)
         {
             // An empty path means there is no matching entitlement.
             return string.Empty;
         }
 
-        return called.GetJumpListIconWithPath();
+        return entitlement.GetJumpListIconWithPath();
     }
 
     /// <summary>

@@ -54,7 +54,7 @@ namespace EvteTo.Horizon.Client.Contracts
         void Warning(IServer server, string message);
         void IdleTimeoutWarning(IServer server, int promptTimeBeforeTimeout);
         void IdleTimeout(IServer server);
-        void TunnelNetwworkInterrupted(IServer server, string error);
+        void TunnelNetworkInterrupted(IServer server, string error);
         void TunnelSocketError(IServer server, string error);
         void TunnelDisconnectAndLogOff(IServer server, string error);
         void EntitlementLaunchCancelled(IServer server, bool canExitClient = true);

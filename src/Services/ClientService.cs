@@ -347,10 +347,10 @@ public class ClientService : IClientService
         app.SetParametricLaunchedByAPI(sdkClient.LaunchedByPartnerAPI);
 
         // icons, will be used by desktop/application window and taskbar window
-        var _iconPath = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location)!, "Assets");
-        sdkClient.DesktopIcon = Path.Combine(_iconPath, "desktop.ico");
-        sdkClient.Windows365DesktopIcon = Path.Combine(_iconPath, "Windows365.ico");
-        sdkClient.ApplicationIcon = Path.Combine(_iconPath, "application.ico");
+        var iconPath = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location)!, "Assets");
+        sdkClient.DesktopIcon = Path.Combine(iconPath, "desktop.ico");
+        sdkClient.Windows365DesktopIcon = Path.Combine(iconPath, "Windows365.ico");
+        sdkClient.ApplicationIcon = Path.Combine(iconPath, "application.ico");
 
         SetCuiFeatureFlags(sdkClient);
 

@@ -114,13 +114,13 @@ namespace EvteTo.Horizon.Client.Models.Services
                     // The policy value may hold several servers separated by ';'. Empty entries
                     // are dropped, and entries that don't build into an https URI are skipped
                     // below.
-                    var fingerprints = defaultServer.Split(new string[] { ";" }, StringSplitOptions.RemoveEmptyEntries);
+                    var serverAddresses = defaultServer.Split(new string[] { ";" }, StringSplitOptions.RemoveEmptyEntries);
                     // Entries are reversed before saving, so the first server listed in the policy
                     // is the last one saved.
-                    Array.Reverse(fingerprints);
-                    foreach (var fingerprint in fingerprints)
+                    Array.Reverse(serverAddresses);
+                    foreach (var serverAddress in serverAddresses)
                     {
-                        var uri = fingerprint.Trim().BuildHttpsUri();
+                        var uri = serverAddress.Trim().BuildHttpsUri();
                         if (uri != null)
                         {
                             var sp = preference.LoadServer(uri);
@@ -240,13 +240,13 @@ namespace EvteTo.Horizon.Client.Models.Services
                 return null;
             }
 
-            var server = new Uri(uri.GetLeftPart(UriPartial.Authority));
-            var preference = servers.ContainsKey(server) ? servers[server] : serverFactory.Create(server);
-            if (!servers.ContainsKey(server))
+            var authority = new Uri(uri.GetLeftPart(UriPartial.Authority));
+            var server = servers.ContainsKey(authority) ? servers[authority] : serverFactory.Create(authority);
+            if (!servers.ContainsKey(authority))
             {
-                servers.Add(server, preference);
+                servers.Add(authority, server);
             }
-            return preference;
+            return server;
         }
 
         public void Release(IServer server)
@@ -752,7 +752,7 @@ namespace EvteTo.Horizon.Client.Models.Services
             eventAggregator.GetEvent<IdleTimeoutEvent>().Publish(server);
         }
 
-        public void TunnelNetwworkInterrupted(IServer server, string error)
+        public void TunnelNetworkInterrupted(IServer server, string error)
         {
             logger.For().Error("Encountered tunnel error: " + error);
             // The sessions are copied first, which keeps the loop from enumerating a collection
