@@ -82,11 +82,9 @@ public class ServerConnection : IServerConnection
         };
 
         // Serializes the public properties of this instance, so the output changes whenever a
-        // property is added or removed.
-        string jsonString = JsonSerializer.Serialize(this, jsonOptions);
-
-        // The text is indented JSON, meant for logging or display rather than round-tripping.
-        return jsonString;
+        // property is added or removed. The text is indented JSON, meant for logging or display
+        // rather than round-tripping.
+        return JsonSerializer.Serialize(this, jsonOptions);
     }
 
     #endregion Public Methods

@@ -27,7 +27,7 @@ namespace EvteTo.Horizon.Client.Models.Requests {
       // first, get the remote entitlement object
       IEntitlement entitlement;
       // The copy is taken before the launch, because the launch may clear the server's SAML
-      // artifact; it is restored at line 183.
+      // artifact; it is restored just before the launch request below.
       var backupSAML = this.ParametricPreference?.SAMLart?.Copy();
       if ( !string.IsNullOrEmpty( this.ParametricPreference?.TitanVersion ) ) {
         // A non-null AppProtocol is mapped to Desktop. With a Titan version present the
@@ -84,8 +84,8 @@ namespace EvteTo.Horizon.Client.Models.Requests {
           session.SwitchTo();
           return true;
         } else {
-          // Unlike line 158, this check only skips null, so an empty or whitespace URL is still
-          // added.
+          // Unlike the existing-session branch above, this check only skips null, so an empty or
+          // whitespace URL is still added.
           if ( this.Url != null )
             entitlement.AddRedirectUrl( this.Url );
         }

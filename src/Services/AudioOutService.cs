@@ -96,9 +96,7 @@ public class AudioOutService : IAudioOutService
     {
         get
         {
-            var sdkAudioOutDeviceSelectOption = HorizonClient.Current().AudioOutDeviceSelectOption;
-            return sdkAudioOutDeviceSelectOption.ToAudioOutDeviceSelectOption();
-
+            return HorizonClient.Current().AudioOutDeviceSelectOption.ToAudioOutDeviceSelectOption();
         }
         set
         {
